@@ -1,0 +1,43 @@
+using System.Text;
+
+namespace Business.Entities
+{
+    /// <summary>
+    /// Object to generate a uuid
+    /// </summary>
+    public class Uuid
+    {
+        /// <summary>
+        /// Number of groups in the Uuid ID
+        /// </summary>
+        private const int UuidLength = 8;
+
+        /// <summary>
+        /// Generate a short Uuid made of UuidLength groups of four hex digits separated by "-"
+        /// </summary>
+        /// <returns></returns>
+        public static string GenerateUuid()
+        {
+            // Eight groups of four hex digits joined by "-" make 39 characters.
+            int size = UuidLength;
+            // Time-seeded, so instances made close together can give the same sequence and the
+            // same UUID.
+            System.Random rand = new System.Random(); //declare a random object
+            System.Text.StringBuilder builder = new StringBuilder();
+            for (int i = 0; i < size; i++)
+            {
+                //generate a random unsigned short and format it as string
+                ushort number = (ushort)rand.Next(0xFFFF);
+                builder.Append(number.ToString("x4"));
+
+                //adding "-" between groups
+                if (i != size - 1)
+                {
+                    builder.Append("-");
+                }
+            }
+            return builder.ToString();
+        }
+    }
+    
+}
