@@ -25,6 +25,7 @@ namespace Communication
             IpAddress = ipAddress;
             Port = port;
             socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+            socket.EnableBroadcast = true;
             socket.ReceiveTimeout = ConnectionConstants.ReceivePacketTimeout;
         }
 
