@@ -632,7 +632,7 @@ namespace DORBETEC.Controls.Helpers
     /// <summary>
     /// It will allow WPF databind it to a property that contains the .Net property name of the embeded resource/resx file to load. 
     /// </summary>
-    internal class ResourcesAdapter : INotifyPropertyChanged
+    public class ResourcesAdapter : INotifyPropertyChanged
     {
         #region Private fields
         private object resource;
