@@ -60,3 +60,18 @@ namespace SolriRex.Infrastructure
         }
     }
 }
+
+namespace SolriRex.Infrastructure
+{
+    /// <summary>
+    /// Command without a parameter; it runs through the generic one, so it requeries CanExecute
+    /// through CommandManager in the same way.
+    /// </summary>
+    internal class RelayCommandExtended : RelayCommandExtended<object>
+    {
+        public RelayCommandExtended(Action execute, Func<bool> canExecute)
+            : base(parameter => execute(), canExecute == null ? null : new Predicate<object>(parameter => canExecute()))
+        {
+        }
+    }
+}
