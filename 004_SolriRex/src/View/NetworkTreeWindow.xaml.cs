@@ -9,14 +9,12 @@ namespace SolriRex.View
     public partial class NetworkTreeWindow : Window
     {
         /// <summary>
-        /// The data context is always the mock view model, whatever the real network holds.
+        /// The data context, set in the XAML, is the locator's NetworkTree, which holds the tree
+        /// of the last scan; the mock view model is design-time data only.
         /// </summary>
         public NetworkTreeWindow()
         {
             this.InitializeComponent();
-
-            // Mock to get the TreeView populated at run-time for test-purpose 
-            this.DataContext = new ViewModel.ViewModelMocks.NetworkTreeWindowViewModelMock();
         }
 
         private void CloseClick(object sender, RoutedEventArgs e)

@@ -1,6 +1,7 @@
 using Business;
 using Business.Entities;
 using Business.Managers;
+using CommonServiceLocator;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
@@ -487,11 +488,13 @@ namespace SolriRex.ViewModel
                 // already running.
                 scanCanceler.Cancel();
                 NodeManager.StopScan();
-                // Topology trees are built only when something was discovered.
+                // Topology trees are built only when something was discovered; the network tree
+                // window shows the one re-rooted at the connected node.
                 if (!Nodes.IsEmpty)
                 {
                     rootNode = networkTopology.GetNetworkTree();
                     rebootRoot = networkTopology.GetRebootTree(rootNode, networkTopology.ConnectedNodeId);
+                    ServiceLocator.Current.GetInstance<NetworkTreeWindowViewModel>().SetTree(rebootRoot, nodes);
                 }
                 log.Info("Discovery stopped by user");
             }

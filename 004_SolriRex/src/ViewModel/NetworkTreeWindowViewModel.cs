@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Linq;
+using Business.Entities;
 using GalaSoft.MvvmLight;
 
 namespace SolriRex.ViewModel
@@ -24,5 +27,31 @@ namespace SolriRex.ViewModel
 
         public NetworkTreeWindowViewModel()
         { }
+
+        /// <summary>
+        /// Shows the tree below the given root; each node's details come from the discovered node
+        /// with the same IP address.
+        /// </summary>
+        public void SetTree(TreeNode treeRoot, IEnumerable<Node> nodes)
+        {
+            Root = new System.Collections.ObjectModel.ObservableCollection<NodeViewModel> { CreateNodeViewModel(treeRoot, nodes) };
+        }
+
+        private static NodeViewModel CreateNodeViewModel(TreeNode treeNode, IEnumerable<Node> nodes)
+        {
+            Node node = nodes.FirstOrDefault(n => n.IpAddress == treeNode.IpAddress);
+            var nodeViewModel = new NodeViewModel { Id = treeNode.Id };
+            if (node != null)
+            {
+                nodeViewModel.Serial = node.SerialNumber;
+                nodeViewModel.Mac = node.MacAddress;
+                nodeViewModel.BtMac = node.BtAddress;
+            }
+            foreach (TreeNode slave in treeNode.Slaves)
+            {
+                nodeViewModel.Children.Add(CreateNodeViewModel(slave, nodes));
+            }
+            return nodeViewModel;
+        }
     }
 }

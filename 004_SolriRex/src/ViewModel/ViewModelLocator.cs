@@ -20,6 +20,7 @@ namespace SolriRex.ViewModel {
             SimpleIoc.Default.Register<LanguageViewModel>();
             SimpleIoc.Default.Register<AboutViewModel>();
             SimpleIoc.Default.Register<SettingsWindowViewModel>();
+            SimpleIoc.Default.Register<NetworkTreeWindowViewModel>();
         }
 
         /// <summary>
@@ -52,6 +53,15 @@ namespace SolriRex.ViewModel {
         public SettingsWindowViewModel SettingsWindowViewModel {
             get {
                 return ServiceLocator.Current.GetInstance<SettingsWindowViewModel>();
+            }
+        }
+
+        /// <summary>
+        /// For binding usage: to DataContext of the network tree window
+        /// </summary>
+        public NetworkTreeWindowViewModel NetworkTree {
+            get {
+                return ServiceLocator.Current.GetInstance<NetworkTreeWindowViewModel>();
             }
         }
 
