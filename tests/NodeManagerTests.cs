@@ -90,7 +90,7 @@ namespace SolriRex.Tests
         {
             standIn.Log.Clear();
 
-            var found = Discover(3);
+            var found = DiscoverOnAllInterfaces();
 
             Assert.Equal(3, found.Count);
             Assert.Equal(new[] { "SRX-0001", "SRX-0002", "SRX-0003" }, found.Select(n => n.SerialNumber).OrderBy(s => s));
@@ -127,13 +127,22 @@ namespace SolriRex.Tests
 
             Assert.True(NodeManager.SaveNode(node, StandInFixture.Port));
 
-            var saved = Discover(3).Single(n => n.IpAddress == "127.0.0.3");
+            var saved = DiscoverOnAllInterfaces().Single(n => n.IpAddress == "127.0.0.3");
             Assert.Equal("Harbour", saved.RadioNetworkName);
             Assert.True(saved.Gateway);
 
             node.Gateway = false;
             Assert.True(NodeManager.SaveNode(node, StandInFixture.Port));
-            Assert.False(Discover(3).Single(n => n.IpAddress == "127.0.0.3").Gateway);
+            Assert.False(DiscoverOnAllInterfaces().Single(n => n.IpAddress == "127.0.0.3").Gateway);
+        }
+
+        [Fact]
+        public void DiscoveryOnOneBroadcastAddressFindsTheNodesThere()
+        {
+            var found = Discover(() => NodeManager.GetNodesOnBroadcastAddress("127.255.255.255", StandInFixture.Port, "en", PacketManager.GetDiscoveryPacket()));
+
+            Assert.Equal(3, found.Count);
+            Assert.True(StandInFixture.WaitFor(() => standIn.Output.Any(line => line.StartsWith("request from 127.0.0.1:") && line.Contains(" to 127.255.255.255: "))));
         }
 
         [Fact]
@@ -152,19 +161,24 @@ namespace SolriRex.Tests
             Assert.True(StandInFixture.WaitFor(() => standIn.Output.Contains("command: exec /home/bin/pause_reboot.sh 3 9")));
         }
 
+        private static List<Node> DiscoverOnAllInterfaces()
+        {
+            return Discover(() => NodeManager.GetNodesOnAllInterfaces(StandInFixture.Port, "en"));
+        }
+
         /// <summary>
-        /// Runs one scan as the program does, until the expected number of nodes is seen or time
-        /// runs out, then stops it.
+        /// Runs one scan as the program does, until the three nodes are seen or time runs out,
+        /// then stops it.
         /// </summary>
-        private static List<Node> Discover(int expected)
+        private static List<Node> Discover(Action startScan)
         {
             var found = new ConcurrentQueue<Node>();
             NodeManager.NodeDiscoverEvent handler = (sender, e) => found.Enqueue(e.Node);
             NodeManager.NodeDiscover += handler;
             try
             {
-                NodeManager.GetNodesOnAllInterfaces(StandInFixture.Port, "en");
-                StandInFixture.WaitFor(() => found.Count >= expected);
+                startScan();
+                StandInFixture.WaitFor(() => found.Count >= 3);
                 // Replies that come after the expected ones would show here.
                 Thread.Sleep(ConnectionConstants.ReceivePacketTimeout);
                 NodeManager.StopScan();

@@ -71,34 +71,47 @@ namespace Business.Managers
             // An empty list means no workers start and neither event is ever raised.
             foreach (var broadcastAddress in broadcastDestinations)
             {
-                log.Debug("Starting discovery thread for " + broadcastAddress + ":" + port + " Lang:" + currentLanguage);
-
-                // Start task for each interface
-                // Discovery information will passed to ViewModel
-                Task.Factory.StartNew(() =>
-                {
-                    // Pool threads do not inherit the caller's culture, so the chosen language is
-                    // set for text made on this worker.
-                    Thread.CurrentThread.CurrentUICulture = System.Globalization.CultureInfo.GetCultureInfo(currentLanguage);
-                    Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.GetCultureInfo(currentLanguage);
-
-                    // Thread names can be set only once, and pool threads are reused, so a thread
-                    // named by an earlier scan keeps its name.
-                    if (Thread.CurrentThread.Name == null)
-                    {
-                        Thread.CurrentThread.Name = "ScanWorker";
-                    }
-
-                    // Connect to the remote endpoint and send a command
-                    Connection discoveryConnection = new Connection(broadcastAddress, port);
-                    discoveryConnection.Send(discoveryPacket);
-                    
-                    // Blocks this pool thread until cancel or timeout. Each broadcast address
-                    // holds its own thread for the whole scan.
-                    GetReceivedNodes(discoveryConnection, cancellationSource.Token);
-
-                }, cancellationSource.Token);
+                GetNodesOnBroadcastAddress(broadcastAddress, port, currentLanguage, discoveryPacket);
             }
+        }
+
+        /// <summary>
+        /// Gets the nodes that answer a discovery packet sent to one broadcast address. Nodes are
+        /// received in the background and NodeDiscover is raised as soon as one node is found.
+        /// </summary>
+        /// <param name="broadcastAddress"></param>
+        /// <param name="port"></param>
+        /// <param name="currentLanguage"></param>
+        /// <param name="discoveryPacket"></param>
+        public static void GetNodesOnBroadcastAddress(string broadcastAddress, int port, string currentLanguage, Packet discoveryPacket)
+        {
+            log.Debug("Starting discovery thread for " + broadcastAddress + ":" + port + " Lang:" + currentLanguage);
+
+            // Start task for each interface
+            // Discovery information will passed to ViewModel
+            Task.Factory.StartNew(() =>
+            {
+                // Pool threads do not inherit the caller's culture, so the chosen language is
+                // set for text made on this worker.
+                Thread.CurrentThread.CurrentUICulture = System.Globalization.CultureInfo.GetCultureInfo(currentLanguage);
+                Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.GetCultureInfo(currentLanguage);
+
+                // Thread names can be set only once, and pool threads are reused, so a thread
+                // named by an earlier scan keeps its name.
+                if (Thread.CurrentThread.Name == null)
+                {
+                    Thread.CurrentThread.Name = "ScanWorker";
+                }
+
+                // Connect to the remote endpoint and send a command
+                Connection discoveryConnection = new Connection(broadcastAddress, port);
+                discoveryConnection.Send(discoveryPacket);
+                    
+                // Blocks this pool thread until cancel or timeout. Each broadcast address
+                // holds its own thread for the whole scan.
+                GetReceivedNodes(discoveryConnection, cancellationSource.Token);
+
+            }, cancellationSource.Token);
         }
 
         /// <summary>

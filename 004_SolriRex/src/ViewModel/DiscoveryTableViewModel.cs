@@ -513,20 +513,30 @@ namespace SolriRex.ViewModel
         }
 
         /// <summary>
-        /// Repeats the scan on all interfaces every 5 seconds until cancelled. Port and language
-        /// are read once here, so changes made during a scan apply from the next start.
+        /// Repeats the scan every 5 seconds until cancelled: on the broadcast address of the scan
+        /// options when UseBroadcastAddress is set, else on all interfaces. The settings are read
+        /// once here, so changes made during a scan apply from the next start.
         /// </summary>
         private void StartAppropriateScanType()
         {
             int port = Settings.Default.DefaultServerPort;
             string language = Settings.Default.CurrentLanguage;
+            bool useBroadcastAddress = Settings.Default.UseBroadcastAddress;
+            string broadcastAddress = Settings.Default.BroadcastAddress;
             scanCanceler = new CancellationTokenSource();
             CancellationToken token = scanCanceler.Token;
             Task.Factory.StartNew(() =>
             {
                 do
                 {
-                    NodeManager.GetNodesOnAllInterfaces(port, language);
+                    if (useBroadcastAddress)
+                    {
+                        NodeManager.GetNodesOnBroadcastAddress(broadcastAddress, port, language, PacketManager.GetDiscoveryPacket());
+                    }
+                    else
+                    {
+                        NodeManager.GetNodesOnAllInterfaces(port, language);
+                    }
                     // The pause is skipped when stop was requested during a pass. A stop that
                     // arrives during the pause ends the loop up to 5 seconds later, on the
                     // background task.
