@@ -78,7 +78,8 @@ namespace NodeStandIn
                 IPPacketInformation packetInformation;
                 int length = socket.ReceiveMessageFrom(buffer, 0, buffer.Length, ref flags, ref sender, out packetInformation);
                 string text = Encoding.UTF8.GetString(buffer, 0, length);
-                Console.WriteLine("request from {0} to {1}: {2}", sender, packetInformation.Address, text);
+                // One line a request, however the sender indented its XML.
+                Console.WriteLine("request from {0} to {1}: {2}", sender, packetInformation.Address, text.Replace("\r", "").Replace("\n", " "));
                 Handle(text, sender, packetInformation.Address.ToString());
             }
         }
