@@ -88,6 +88,8 @@ namespace SolriRex.Tests
         [Fact]
         public void DiscoveryRaisesOneNodeEachAndStopScanEndsIt()
         {
+            // Workers of earlier scans end within one receive timeout of their StopScan.
+            Thread.Sleep(2 * ConnectionConstants.ReceivePacketTimeout);
             standIn.Log.Clear();
 
             var found = DiscoverOnAllInterfaces();
