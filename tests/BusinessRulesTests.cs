@@ -13,11 +13,7 @@ namespace SolriRex.Tests
         [Fact]
         public void TopologyBuildsTheTreeFromLinesInAnyOrder()
         {
-            var topology = new RadioNetworkTopology();
-            topology.AddNodeFromChannelInfo("C S 2 B:d0:ef", "10.0.0.3");
-            topology.AddNodeFromChannelInfo("*A S 0 None:d0:ef", "10.0.0.1");
-            topology.AddNodeFromChannelInfo("B S 1 A:d0:ef", "10.0.0.2");
-            topology.AddNodeFromChannelInfo("D S 1 A:d0:ef", "10.0.0.4");
+            var topology = CreateTopology();
 
             TreeNode root = topology.GetNetworkTree();
 
@@ -33,11 +29,7 @@ namespace SolriRex.Tests
         [Fact]
         public void RebootTreeIsReRootedAtTheConnectedNode()
         {
-            var topology = new RadioNetworkTopology();
-            topology.AddNodeFromChannelInfo("C S 2 B:x", "10.0.0.3");
-            topology.AddNodeFromChannelInfo("A S 0 None:x", "10.0.0.1");
-            topology.AddNodeFromChannelInfo("B S 1 A:x", "10.0.0.2");
-            topology.AddNodeFromChannelInfo("D S 1 A:x", "10.0.0.4");
+            var topology = CreateTopology();
 
             TreeNode rebootRoot = topology.GetRebootTree(topology.GetNetworkTree(), topology.ConnectedNodeId);
 
@@ -50,6 +42,20 @@ namespace SolriRex.Tests
             Assert.Equal("A", a.Id);
             Assert.Same(b, a.Master);
             Assert.Equal("D", Assert.Single(a.Slaves).Id);
+        }
+
+        /// <summary>
+        /// A is the root, B and D hang below it, C below B; C's line comes first, so C is the
+        /// connected node, and the lines come in no tree order.
+        /// </summary>
+        private static RadioNetworkTopology CreateTopology()
+        {
+            var topology = new RadioNetworkTopology();
+            topology.AddNodeFromChannelInfo("C S 2 B:d0:ef", "10.0.0.3");
+            topology.AddNodeFromChannelInfo("*A S 0 None:d0:ef", "10.0.0.1");
+            topology.AddNodeFromChannelInfo("B S 1 A:d0:ef", "10.0.0.2");
+            topology.AddNodeFromChannelInfo("D S 1 A:d0:ef", "10.0.0.4");
+            return topology;
         }
 
         [Fact]
