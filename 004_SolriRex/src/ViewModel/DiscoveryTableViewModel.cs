@@ -349,7 +349,10 @@ namespace SolriRex.ViewModel
         /// </summary>
         private void SavingWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            Thread.CurrentThread.Name = "SavingWorker";
+            if (Thread.CurrentThread.Name == null)
+            {
+                Thread.CurrentThread.Name = "SavingWorker";
+            }
             UserInterfaceData data = (UserInterfaceData)e.Argument;
             List<String> unsavedNodes = new List<String>();
 

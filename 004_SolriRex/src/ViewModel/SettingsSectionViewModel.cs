@@ -31,8 +31,8 @@ namespace SolriRex.ViewModel
 
         /// <summary>
         /// Serial numbers of the nodes that were gateways before: discovered with Gateway set, or
-        /// chosen in the last save. The first is the previous main gateway, the second the
-        /// previous redundant one.
+        /// chosen in the last save that started. The first is the previous main gateway, the
+        /// second the previous redundant one.
         /// </summary>
         private List<string> previousGateways = new List<string>();
 
@@ -145,6 +145,12 @@ namespace SolriRex.ViewModel
             {
                 DispatcherHelper.CheckBeginInvokeOnUI(() => Gateways.Clear());
             }
+            else if (message.Notification == "PerformingActualSave")
+            {
+                // Sent only once the save passed DiscoveryTableViewModel's checks; a refused save
+                // keeps the old gateways, so the next save still writes them as non-gateways.
+                previousGateways = new List<string> { MainGateway, RedundantGateway };
+            }
         }
 
         /// <summary>
@@ -190,7 +196,6 @@ namespace SolriRex.ViewModel
                 PreviousMainGateway = previousGateways.Count > 0 ? previousGateways[0] : null,
                 PreviousRedundantGateway = previousGateways.Count > 1 ? previousGateways[1] : null
             };
-            previousGateways = new List<string> { MainGateway, RedundantGateway };
 
             log.Debug("[SettingsSectionVM] Sent: SaveNodesList");
             Messenger.Default.Send(new NotificationMessage<UserInterfaceData>(data, "SaveNodesList"), "SettingsSectionVM");
