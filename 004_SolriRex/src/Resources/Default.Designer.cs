@@ -156,7 +156,7 @@ namespace SolriRex.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Expected a single {0} attribute on the provided {1} Assembly {2}..
+        ///   Looks up a localized string similar to Expected a single {1} attribute on the provided Assembly {2}, found {0}..
         /// </summary>
         public static string GetAttributeExceptionText {
             get {

@@ -75,9 +75,11 @@ namespace SolriRex.ViewModel
             {
                 ScanOptionsViewModel.ApplyCommand.Execute(null);
             }
-            catch (ViewModelException exception)
+            // RelayCommand calls ApplyCommandExecute through reflection, so its ViewModelException
+            // arrives wrapped.
+            catch (TargetInvocationException exception) when (exception.InnerException is ViewModelException)
             {
-                log.Warn("[SettingsWindowVM] " + exception.Message);
+                log.Warn("[SettingsWindowVM] " + exception.InnerException.Message);
                 return false;
             }
 
