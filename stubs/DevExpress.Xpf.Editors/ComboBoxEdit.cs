@@ -3,11 +3,14 @@
 // follows what is typed or picked, and whose Items are the ComboBox's own.
 namespace DevExpress.Xpf.Editors
 {
+    using System.Collections.Specialized;
     using System.Windows;
     using System.Windows.Controls;
 
     public class ComboBoxEdit : ComboBox
     {
+        private bool itemsChanging;
+
         /// <summary>
         /// Identifies the <see cref="EditValue"/> dependency property. Registered with
         /// FrameworkPropertyMetadata, so derived controls can override its metadata.
@@ -41,11 +44,27 @@ namespace DevExpress.Xpf.Editors
             }
         }
 
+        /// <summary>
+        /// When the selected item leaves Items, WPF clears Text within this call; that is no typed
+        /// text, so EditValue keeps its value and the text shows it again.
+        /// </summary>
+        protected override void OnItemsChanged(NotifyCollectionChangedEventArgs e)
+        {
+            itemsChanging = true;
+            base.OnItemsChanged(e);
+            itemsChanging = false;
+            string text = ValueText(EditValue);
+            if (Text != text)
+            {
+                Text = text;
+            }
+        }
+
         protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
         {
             base.OnPropertyChanged(e);
             // Typed text becomes the value, unless it already shows the value.
-            if (e.Property == TextProperty && Text != ValueText(EditValue))
+            if (e.Property == TextProperty && !itemsChanging && Text != ValueText(EditValue))
             {
                 EditValue = Text;
             }
