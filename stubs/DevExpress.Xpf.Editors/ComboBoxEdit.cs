@@ -53,11 +53,7 @@ namespace DevExpress.Xpf.Editors
             itemsChanging = true;
             base.OnItemsChanged(e);
             itemsChanging = false;
-            string text = ValueText(EditValue);
-            if (Text != text)
-            {
-                Text = text;
-            }
+            ShowEditValue();
         }
 
         protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
@@ -72,11 +68,18 @@ namespace DevExpress.Xpf.Editors
 
         private static void OnEditValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var box = (ComboBoxEdit)d;
-            string text = ValueText(e.NewValue);
-            if (box.Text != text)
+            ((ComboBoxEdit)d).ShowEditValue();
+        }
+
+        /// <summary>
+        /// Shows EditValue as the text, unless the text already shows it.
+        /// </summary>
+        private void ShowEditValue()
+        {
+            string text = ValueText(EditValue);
+            if (Text != text)
             {
-                box.Text = text;
+                Text = text;
             }
         }
 
