@@ -80,6 +80,15 @@ namespace DORBETEC.Controls
         }
 
         /// <summary>
+        /// Gives each control its own channel list, so channels added to one do not show in the
+        /// others through the shared default value.
+        /// </summary>
+        public ParameterChannel()
+        {
+            SetCurrentValue(ChannelsProperty, new ObservableCollection<Channel>());
+        }
+
+        /// <summary>
         /// Gets or sets the channel list
         /// </summary>
         public ObservableCollection<Channel> Channels
@@ -713,6 +722,7 @@ namespace DORBETEC.Controls
     using System.Windows;
     using DevExpress.Xpf.Editors;
     using System;
+    using System.Globalization;
     using DORBETEC.Controls.Resources;
 
     public class HistoryIpControl : ComboBoxEdit
@@ -745,7 +755,9 @@ namespace DORBETEC.Controls
             
             var valueSegments = value.Split(new char[] { '.' });
 
-            if (valueSegments.Length == 4)
+            // Each of the four pieces must be a plain number from 0 to 255.
+            byte segment;
+            if (valueSegments.Length == 4 && Array.TrueForAll(valueSegments, s => byte.TryParse(s, NumberStyles.None, CultureInfo.InvariantCulture, out segment)))
             {
                 d.SetValue(IsValidIpAddressProperty, true);
             }
