@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using Business.Entities;
@@ -56,6 +57,14 @@ namespace SolriRex.Tests
             topology.AddNodeFromChannelInfo("B S 1 A:d0:ef", "10.0.0.2");
             topology.AddNodeFromChannelInfo("D S 1 A:d0:ef", "10.0.0.4");
             return topology;
+        }
+
+        [Fact]
+        public void NodesWithTheSameSerialNumberAreOneSetEntry()
+        {
+            var nodes = new HashSet<Node> { new Node { SerialNumber = "S-1", IpAddress = "10.0.0.1" }, new Node { SerialNumber = "S-1", IpAddress = "10.0.0.2" } };
+
+            Assert.Single(nodes);
         }
 
         [Fact]

@@ -70,16 +70,16 @@ namespace Business.Entities
                 return false;
             }
 
-            // A null SerialNumber on this instance throws here.
-            return this.SerialNumber.Equals(((Node)obj).SerialNumber);
+            // Nodes whose serial number was never set are equal only to each other.
+            return string.Equals(this.SerialNumber, node.SerialNumber);
         }
 
         /// <summary>
-        /// Based on the object reference, not on SerialNumber, so equal nodes can hash differently.
+        /// Based on SerialNumber, like Equals, so equal nodes hash alike.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode(); 
+            return this.SerialNumber == null ? 0 : this.SerialNumber.GetHashCode(); 
         }
 
         /// <summary>

@@ -13,6 +13,12 @@ namespace Business.Entities
         private const int UuidLength = 8;
 
         /// <summary>
+        /// One generator for every call, so UUIDs made close together still differ. Random is not
+        /// thread-safe, so it is used under its own lock.
+        /// </summary>
+        private static readonly System.Random rand = new System.Random();
+
+        /// <summary>
         /// Generate a short Uuid made of UuidLength groups of four hex digits separated by "-"
         /// </summary>
         /// <returns></returns>
@@ -20,14 +26,15 @@ namespace Business.Entities
         {
             // Eight groups of four hex digits joined by "-" make 39 characters.
             int size = UuidLength;
-            // Time-seeded, so instances made close together can give the same sequence and the
-            // same UUID.
-            System.Random rand = new System.Random(); //declare a random object
             System.Text.StringBuilder builder = new StringBuilder();
             for (int i = 0; i < size; i++)
             {
                 //generate a random unsigned short and format it as string
-                ushort number = (ushort)rand.Next(0xFFFF);
+                ushort number;
+                lock (rand)
+                {
+                    number = (ushort)rand.Next(0xFFFF);
+                }
                 builder.Append(number.ToString("x4"));
 
                 //adding "-" between groups

@@ -116,11 +116,17 @@ namespace Business.RadioNetwork
         /// </summary>
         /// <param name="networkRoot"></param>
         /// <param name="connectedNodeId"></param>
-        /// <returns></returns>
+        /// <returns>Null when the connected node is not in the tree</returns>
         public TreeNode GetRebootTree(TreeNode networkRoot, String connectedNodeId)
         {
             // Find node with node id
             var grandMaster = GetTreeNode(networkRoot, connectedNodeId);
+            // The connected node can sit under another root than networkRoot; then there is no
+            // tree to reverse.
+            if (grandMaster == null)
+            {
+                return null;
+            }
             var pointer = grandMaster;
             TreeNode previous = null;
 

@@ -497,7 +497,8 @@ namespace SolriRex.ViewModel
                 {
                     rootNode = networkTopology.GetNetworkTree();
                     rebootRoot = networkTopology.GetRebootTree(rootNode, networkTopology.ConnectedNodeId);
-                    ServiceLocator.Current.GetInstance<NetworkTreeWindowViewModel>().SetTree(rebootRoot, nodes);
+                    // Without a tree rooted at the connected node, the tree as built is shown.
+                    ServiceLocator.Current.GetInstance<NetworkTreeWindowViewModel>().SetTree(rebootRoot ?? rootNode, nodes);
                 }
                 log.Info("Discovery stopped by user");
             }
@@ -621,6 +622,13 @@ namespace SolriRex.ViewModel
 
         private void NodeDiscover(object sender, NodeEventArgs discoveredNode)
         {
+            // Raised on the scan workers, one for each broadcast address. The node list and the
+            // topology are changed on the UI thread only, which also reads and refreshes them.
+            if (!Application.Current.Dispatcher.CheckAccess())
+            {
+                Application.Current.Dispatcher.Invoke(() => NodeDiscover(sender, discoveredNode));
+                return;
+            }
             // Every discovery feeds the topology from channel 1's content, including for nodes
             // already listed. A node without channel 1 makes First throw.
             networkTopology.AddNodeFromChannelInfo(discoveredNode.Node.Channels.First(c => c.Id == 1).Content,discoveredNode.Node.IpAddress);
