@@ -52,9 +52,14 @@ namespace SolriRex
 
         private void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
-            MessageBox.Show(Current.MainWindow, SolriRex.Resources.Default.UnexpectedException, AssemblyInformation.ProductName, MessageBoxButton.OK, MessageBoxImage.Error);
             log.Fatal("Fatal Error", (Exception)e.ExceptionObject);
-            Current.Shutdown();
+            // The exception can come from any thread, and the main window and Shutdown belong
+            // to the UI thread.
+            Current.Dispatcher.Invoke(() =>
+            {
+                MessageBox.Show(Current.MainWindow, SolriRex.Resources.Default.UnexpectedException, AssemblyInformation.ProductName, MessageBoxButton.OK, MessageBoxImage.Error);
+                Current.Shutdown();
+            });
         }
 
         private void Application_DispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)

@@ -44,6 +44,7 @@ namespace SolriRex.View
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
             Messenger.Default.Unregister<NotificationMessage>(this, "SettingsWindow", NotificationHandler);
+            Messenger.Default.Unregister<NotificationMessage>(this, "ScanOptionsVM", NotificationHandler);
             scanOptionsView.CleanUp();
         }
     }

@@ -60,8 +60,9 @@ namespace SolriRex.ViewModel
             // Must run before SetInitialValues so the snapshot holds the loaded values; while it
             // runs the snapshot fields are still null, so SaveNeeded is briefly set true.
             InitProperties();
-            // Resets the baseline after loading; SaveNeeded itself is not cleared here.
+            // Resets the baseline after loading, then clears the flag set while loading.
             SetInitialValues();
+            SaveNeeded = false;
 
             // Subscribed after loading, so the property sets made during construction do not raise
             // CanExecuteChanged.
@@ -168,6 +169,7 @@ namespace SolriRex.ViewModel
             this.UseBroadcastAddress = global::SolriRex.Properties.Settings.Default.UseBroadcastAddress;
             this.NetworkAddress = global::SolriRex.Properties.Settings.Default.NetworkAddress;
             this.SubnetMask = global::SolriRex.Properties.Settings.Default.SubnetMask;
+            this.BroadcastAddress = global::SolriRex.Properties.Settings.Default.BroadcastAddress;
         }
 
         #region Private
@@ -248,9 +250,14 @@ namespace SolriRex.ViewModel
 
         private void CalculateCommandExecute()
         {
-            IPAddress network = IPAddress.Parse(NetworkAddress);
-            IPAddress subnetMask = IPAddress.Parse(SubnetMask);
-            this.BroadcastAddress = NetworkManager.CalculateBroadcastAddress(network, subnetMask);
+            IPAddress network;
+            IPAddress subnetMask;
+            // An address or mask that is not yet complete, such as "192..1.", leaves the broadcast
+            // address as it is.
+            if (IPAddress.TryParse(NetworkAddress, out network) && IPAddress.TryParse(SubnetMask, out subnetMask))
+            {
+                this.BroadcastAddress = NetworkManager.CalculateBroadcastAddress(network, subnetMask);
+            }
         }
 
         private bool CalculateCanExecute()

@@ -19,7 +19,7 @@ namespace SolriRex.ViewModel
         // Local variables
         private int numberOfNodesFound;
         /// <summary>
-        /// Guards the increment of the counter; the reset to zero does not take this lock.
+        /// Guards the increment of the counter and its reset to zero.
         /// </summary>
         private object mutex = new object();
 
@@ -98,7 +98,10 @@ namespace SolriRex.ViewModel
             {
                 case "NodesCleared":
                 {
-                    this.NumberOfNodesFound = 0;
+                    lock (mutex)
+                    {
+                        this.NumberOfNodesFound = 0;
+                    }
                     break;
                 }
                 default:
@@ -125,7 +128,7 @@ namespace SolriRex.ViewModel
                 case "NodeAdded":
                 {
                     // The lock makes the read, add and write a single step against other
-                    // "NodeAdded" handlers, so no increment is lost.
+                    // "NodeAdded" handlers and the resets, so no increment or reset is lost.
                     lock (mutex)
                     {
                         this.NumberOfNodesFound += 1;
@@ -136,7 +139,10 @@ namespace SolriRex.ViewModel
                 // the plain notification handler.
                 case "NodesCleared":
                 {
-                    this.NumberOfNodesFound = 0;
+                    lock (mutex)
+                    {
+                        this.NumberOfNodesFound = 0;
+                    }
                     break;
                 }
                 default:
