@@ -9,7 +9,7 @@ using log4net;
 
 namespace Communication
 {
-    public class Connection
+    public class Connection : IDisposable
     {
         private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         private Socket socket;
@@ -122,6 +122,14 @@ namespace Communication
             }
 
             return result;
+        }
+
+        /// <summary>
+        /// Closes the socket; the connection cannot send or receive afterwards.
+        /// </summary>
+        public void Dispose()
+        {
+            socket.Close();
         }
     }
 }

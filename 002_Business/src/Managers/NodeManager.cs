@@ -27,8 +27,8 @@ namespace Business.Managers
         private static int scanExecutions = 0;
 
         /// <summary>
-        /// Shared by every scan worker. StopScan swaps it out, so tasks started later get a fresh,
-        /// uncancelled token.
+        /// Shared by every scan worker, which takes its token when it is started. StopScan swaps it
+        /// out, so tasks started later get a fresh, uncancelled token.
         /// </summary>
         private static CancellationTokenSource cancellationSource = new CancellationTokenSource();
 
@@ -86,6 +86,8 @@ namespace Business.Managers
         public static void GetNodesOnBroadcastAddress(string broadcastAddress, int port, string currentLanguage, Packet discoveryPacket)
         {
             log.Debug("Starting discovery thread for " + broadcastAddress + ":" + port + " Lang:" + currentLanguage);
+            // Read once here, so a StopScan made before the worker runs still cancels it.
+            CancellationToken cancelToken = cancellationSource.Token;
 
             // Start task for each interface
             // Discovery information will passed to ViewModel
@@ -104,14 +106,16 @@ namespace Business.Managers
                 }
 
                 // Connect to the remote endpoint and send a command
-                Connection discoveryConnection = new Connection(broadcastAddress, port);
-                discoveryConnection.Send(discoveryPacket);
-                    
-                // Blocks this pool thread until cancel or timeout. Each broadcast address
-                // holds its own thread for the whole scan.
-                GetReceivedNodes(discoveryConnection, cancellationSource.Token);
+                using (Connection discoveryConnection = new Connection(broadcastAddress, port))
+                {
+                    discoveryConnection.Send(discoveryPacket);
 
-            }, cancellationSource.Token);
+                    // Blocks this pool thread until cancel or timeout. Each broadcast address
+                    // holds its own thread for the whole scan.
+                    GetReceivedNodes(discoveryConnection, cancelToken);
+                }
+
+            }, cancelToken);
         }
 
         /// <summary>
@@ -137,12 +141,15 @@ namespace Business.Managers
         {
             // Sent to the node's own address, not broadcast, so only that node should answer.
             string nodeIpAddress = node.IpAddress;
-            Connection connection = new Connection(nodeIpAddress, port);
             Packet savePacket = PacketManager.GetSavePacket(node);
-            connection.Send(savePacket);
+            Packet receivedPacket;
+            using (Connection connection = new Connection(nodeIpAddress, port))
+            {
+                connection.Send(savePacket);
 
-            // Try to receive response
-            Packet receivedPacket = connection.Receive();
+                // Try to receive response
+                receivedPacket = connection.Receive();
+            }
 
             // A missing reply and a mismatched reply both return false, so callers cannot tell
             // them apart.
@@ -164,9 +171,11 @@ namespace Business.Managers
         {
             // No reply is read. The call returns once the packet is sent, whether or not the node
             // acted on it.
-            Connection connection = new Connection(ipAddress, port);
             Packet rebootPacket = PacketManager.GetRebootPacket(tmin, tmax);
-            connection.Send(rebootPacket);
+            using (Connection connection = new Connection(ipAddress, port))
+            {
+                connection.Send(rebootPacket);
+            }
         }
 
         /// <summary>
