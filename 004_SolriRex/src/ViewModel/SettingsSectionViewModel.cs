@@ -7,7 +7,6 @@ using Business.Entities;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using GalaSoft.MvvmLight.Threading;
 using log4net;
 using SolriRex.Entities;
 
@@ -112,7 +111,7 @@ namespace SolriRex.ViewModel
         }
 
         /// <summary>
-        /// Discovery reports from its worker threads, so the lists change on the UI thread.
+        /// DiscoveryTableViewModel sends these on the UI thread, which owns the lists.
         /// </summary>
         private void NodeNotificationHandler(NotificationMessage<Node> message)
         {
@@ -122,28 +121,25 @@ namespace SolriRex.ViewModel
             }
 
             Node node = message.Content;
-            DispatcherHelper.CheckBeginInvokeOnUI(() =>
+            if (!Gateways.Contains(node.SerialNumber))
             {
-                if (!Gateways.Contains(node.SerialNumber))
-                {
-                    Gateways.Add(node.SerialNumber);
-                }
-                if (node.Gateway && !previousGateways.Contains(node.SerialNumber))
-                {
-                    previousGateways.Add(node.SerialNumber);
-                }
-                else if (!node.Gateway)
-                {
-                    previousGateways.Remove(node.SerialNumber);
-                }
-            });
+                Gateways.Add(node.SerialNumber);
+            }
+            if (node.Gateway && !previousGateways.Contains(node.SerialNumber))
+            {
+                previousGateways.Add(node.SerialNumber);
+            }
+            else if (!node.Gateway)
+            {
+                previousGateways.Remove(node.SerialNumber);
+            }
         }
 
         private void NotificationHandler(NotificationMessage message)
         {
             if (message.Notification == "NodesCleared")
             {
-                DispatcherHelper.CheckBeginInvokeOnUI(() => Gateways.Clear());
+                Gateways.Clear();
             }
             else if (message.Notification == "PerformingActualSave")
             {
