@@ -71,21 +71,19 @@ namespace Business.Managers
         /// <returns></returns>
         public static List<NetworkInterface> GetWorkingAdapters()
         {
-            NetworkInterface[] computerInterfaces = NetworkInterface.GetAllNetworkInterfaces();
-            List<NetworkInterface> workingAdapters = new List<NetworkInterface>(computerInterfaces);
-            List<NetworkInterface> filteredInterfaces = new List<NetworkInterface>();
+            List<NetworkInterface> workingAdapters = new List<NetworkInterface>();
 
-            foreach (NetworkInterface adapter in workingAdapters)
+            foreach (NetworkInterface adapter in NetworkInterface.GetAllNetworkInterfaces())
             {
                 // Down and loopback interfaces are left out; every other type, virtual ones too,
                 // is kept.
                 if (adapter.OperationalStatus == OperationalStatus.Up && adapter.NetworkInterfaceType != NetworkInterfaceType.Loopback)
                 {
-                    filteredInterfaces.Add(adapter);
-            }
+                    workingAdapters.Add(adapter);
+                }
             }
 
-            return filteredInterfaces;       
+            return workingAdapters;
         }
     }
 }

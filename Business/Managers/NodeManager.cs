@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net.NetworkInformation;
 using System.Threading;
 using System.Threading.Tasks;
+using Business.Constants;
 using Business.Entities;
 using Communication;
 using Communication.Entities;
@@ -102,7 +103,7 @@ namespace Business.Managers
                 // named by an earlier scan keeps its name.
                 if (Thread.CurrentThread.Name == null)
                 {
-                    Thread.CurrentThread.Name = "ScanWorker";
+                    Thread.CurrentThread.Name = BusinessConstants.ScanWorkerName;
                 }
 
                 // Connect to the remote endpoint and send a command

@@ -33,7 +33,7 @@ namespace Business.Managers
             packet.Return = "executed";
 
             // Add setting to restore Gateway (Internet Connection) status
-            var settingGateway = new Communication.Entities.Setting();
+            var settingGateway = new Setting();
             settingGateway.Name = "gateway";
             packet.Settings.Add(settingGateway);
 

@@ -25,9 +25,8 @@ namespace Business.Entities
         public static string GenerateUuid()
         {
             // Eight groups of four hex digits joined by "-" make 39 characters.
-            int size = UuidLength;
-            System.Text.StringBuilder builder = new StringBuilder();
-            for (int i = 0; i < size; i++)
+            StringBuilder builder = new StringBuilder();
+            for (int i = 0; i < UuidLength; i++)
             {
                 //generate a random unsigned short and format it as string
                 ushort number;
@@ -38,7 +37,7 @@ namespace Business.Entities
                 builder.Append(number.ToString("x4"));
 
                 //adding "-" between groups
-                if (i != size - 1)
+                if (i != UuidLength - 1)
                 {
                     builder.Append("-");
                 }
