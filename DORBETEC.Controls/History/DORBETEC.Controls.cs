@@ -612,10 +612,10 @@ namespace DORBETEC.Controls
         }
 
         /// <summary>
-        /// Attached to all four octet boxes despite its name. It fills a blank octet with "0" and
-        /// rebuilds IPAddress so it always has four parts.
+        /// Attached to all four octet boxes. It fills a blank octet with "0" and rebuilds
+        /// IPAddress so it always has four parts.
         /// </summary>
-        private void TextOctet1_LostFocus(object sender, RoutedEventArgs e)
+        private void TextOctet_LostFocus(object sender, RoutedEventArgs e)
         {
             TextBox tb = (TextBox)sender;
             if (tb != null)
@@ -861,11 +861,6 @@ namespace DORBETEC.Controls
                 typeof(ProgressIndicator), 
                 new UIPropertyMetadata(string.Empty));
 
-        /// <summary>
-        /// Occurs when busyness of the control changes.
-        /// </summary>
-        private BusyChangedEventHandler busyChangedEvent;
-
         #endregion
 
         #region Constructors and Destructors
@@ -887,42 +882,7 @@ namespace DORBETEC.Controls
         /// <summary>
         /// Occurs when busyness of the control changes.
         /// </summary>
-        public event BusyChangedEventHandler BusyChanged
-        {
-            // Lock-free add: builds a combined delegate and swaps it in only if the field still
-            // holds the delegate that was read. If another thread changed the field in between, it
-            // retries with the newer value, so concurrent subscriptions are not lost. Delegates
-            // are immutable, so combining never alters a list that is being invoked.
-            add
-            {
-                BusyChangedEventHandler current = this.busyChangedEvent;
-                BusyChangedEventHandler update;
-
-                do
-                {
-                    update = current;
-                    var value2 = (BusyChangedEventHandler)Delegate.Combine(update, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.busyChangedEvent, value2, update);
-                }
-                while (current != update);
-            }
-
-            // Same compare-and-swap loop for removal. Removing a handler that is not subscribed
-            // leaves the list unchanged.
-            remove
-            {
-                BusyChangedEventHandler current = this.busyChangedEvent;
-                BusyChangedEventHandler update;
-
-                do
-                {
-                    update = current;
-                    var value2 = (BusyChangedEventHandler)Delegate.Remove(update, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref this.busyChangedEvent, value2, update);
-                }
-                while (current != update);
-            }
-        }
+        public event BusyChangedEventHandler BusyChanged;
 
         #endregion
 
@@ -1087,9 +1047,9 @@ namespace DORBETEC.Controls
         /// </param>
         protected void OnBusyChanged(bool busy)
         {
-            if (this.busyChangedEvent != null)
+            if (this.BusyChanged != null)
             {
-                this.busyChangedEvent(this, busy);
+                this.BusyChanged(this, busy);
             }
         }
 
