@@ -84,9 +84,9 @@ namespace SolriRex
         }
         private static void AdditionalLogConfig()
         {
-            var lExtensions = new LogExtensions();
-            lExtensions.ConfigureLogFileLocation();
-            lExtensions.DeleteOldLogs(SolriRex.Properties.Settings.Default.DaysToKeepLogs);
+            var logExtensions = new LogExtensions();
+            logExtensions.ConfigureLogFileLocation();
+            logExtensions.DeleteOldLogs(SolriRex.Properties.Settings.Default.DaysToKeepLogs);
         }
         #endregion Constructor
     }

@@ -59,10 +59,7 @@ namespace SolriRex.Infrastructure
             _execute((T)parameter);
         }
     }
-}
 
-namespace SolriRex.Infrastructure
-{
     /// <summary>
     /// Command without a parameter; it runs through the generic one, so it requeries CanExecute
     /// through CommandManager in the same way.

@@ -37,8 +37,8 @@ namespace SolriRex.View {
                 case "SaveGatewaysNotSelected":
                     // The lookup uses the current thread culture, so the text follows any language
                     // switch made at runtime.
-                    string message2 = SolriRex.Resources.Messages.ResourceManager.GetString("SelectGateway", System.Threading.Thread.CurrentThread.CurrentCulture);
-                    MessageBox.Show(message2, Helpers.AssemblyInformation.ProductName, MessageBoxButton.OK, MessageBoxImage.Warning);
+                    string selectGatewayMessage = SolriRex.Resources.Messages.ResourceManager.GetString("SelectGateway", System.Threading.Thread.CurrentThread.CurrentCulture);
+                    MessageBox.Show(selectGatewayMessage, Helpers.AssemblyInformation.ProductName, MessageBoxButton.OK, MessageBoxImage.Warning);
                     break;
                 case "CannotScan":
                     string notificationMessage = SolriRex.Resources.Messages.CannotScan;

@@ -110,7 +110,7 @@ namespace SolriRex.View {
             }
 
             // jump to next textbox
-            if (e.Key == Key.Decimal || (e.Key == Key.OemPeriod) || ((((TextBox)sender).Text.Length == 3) && (((TextBox)sender).CaretIndex == ((TextBox)sender).Text.Length) && (((TextBox)sender).Name != "txtOctet4"))) {
+            if (e.Key == Key.Decimal || (e.Key == Key.OemPeriod) || ((txtBox.Text.Length == 3) && (txtBox.CaretIndex == txtBox.Text.Length) && (txtBox.Name != "txtOctet4"))) {
                 TraversalRequest request = new TraversalRequest(FocusNavigationDirection.Right);
                 UIElement elementWithFocus = Keyboard.FocusedElement as UIElement;
                 if (elementWithFocus != null) {
@@ -122,8 +122,8 @@ namespace SolriRex.View {
 
             // jump if cursor is at end of textbox
             if (e.Key == Key.Right || (e.Key == Key.OemPeriod)) {
-                if (((TextBox)sender).Name != "txtOctet4") {
-                    if (((TextBox)sender).CaretIndex != ((TextBox)sender).Text.Length) {
+                if (txtBox.Name != "txtOctet4") {
+                    if (txtBox.CaretIndex != txtBox.Text.Length) {
                         return;
                     }
 
@@ -138,8 +138,8 @@ namespace SolriRex.View {
             }
 
             // leftarrow: jump if cursor is at beginning of textbox
-            if ((e.Key == Key.Left) && (((TextBox)sender).Name != "txtOctet1")) {
-                if (((TextBox)sender).CaretIndex != 0) {
+            if ((e.Key == Key.Left) && (txtBox.Name != "txtOctet1")) {
+                if (txtBox.CaretIndex != 0) {
                     return;
                 }
 
@@ -157,7 +157,7 @@ namespace SolriRex.View {
         /// A box left empty is filled with "0" so the published address always has four numbers
         /// after focus leaves.
         /// </summary>
-        private void TextOctet1_LostFocus(object sender, RoutedEventArgs e) {
+        private void TextOctet_LostFocus(object sender, RoutedEventArgs e) {
             if (string.IsNullOrWhiteSpace(((TextBox)sender).Text)) {
                 ((TextBox)sender).Text = "0";
             }

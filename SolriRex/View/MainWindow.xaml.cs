@@ -330,11 +330,11 @@ namespace SolriRex.View
 		private void SendRebootOnAllInterfaces()
 		{
 			var workingAdapters = NetworkManager.GetWorkingAdapters();
-			var broadcastAddries = NetworkManager.GetAllBroadcastAddresses(workingAdapters);
+			var broadcastAddresses = NetworkManager.GetAllBroadcastAddresses(workingAdapters);
 
 			// Reboot is broadcast on each working adapter, so devices on every attached subnet
 			// receive it.
-			foreach (var broadcastAddress in broadcastAddries)
+			foreach (var broadcastAddress in broadcastAddresses)
 			{
 				NodeManager.SendReboot(broadcastAddress,
 				                       Properties.Settings.Default.DefaultServerPort,

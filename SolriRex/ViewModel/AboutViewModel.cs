@@ -165,7 +165,7 @@ namespace SolriRex.ViewModel {
         /// when this view model was built.
         /// </summary>
         private void LanguageNotificationHandler(NotificationMessage message) {
-            log.Debug("[MainWindowVM] Received: " + message.Notification);
+            log.Debug("[AboutVM] Received: " + message.Notification);
 
             switch (message.Notification) {
                 case "ChangeLanguage":

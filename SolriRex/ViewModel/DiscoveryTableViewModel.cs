@@ -255,13 +255,12 @@ namespace SolriRex.ViewModel
         /// </summary>
         private void UpdateNodeSelections(bool? selectAll)
         {
-            bool allSelected = true;
             switch (selectAll)
             {
                 case false:
                     DeselectAllNodes();
                     break;
-                case true when selectAll == allSelected:
+                case true:
                     SelectAllNodes();
                     break;
             }
@@ -423,8 +422,7 @@ namespace SolriRex.ViewModel
         }
         private void UpdateDiscoveryTable()
         {
-            ListCollectionView nodeView = CollectionViewSource.GetDefaultView(nodes) as ListCollectionView;
-            Nodes = nodeView;
+            Nodes = CollectionViewSource.GetDefaultView(nodes) as ListCollectionView;
             // The refresh goes through the dispatcher so it runs on the UI thread whichever thread
             // calls in.
             Application.Current.Dispatcher.BeginInvoke((Action)RefreshView, DispatcherPriority.Send);
@@ -442,8 +440,7 @@ namespace SolriRex.ViewModel
         {
             nodes.Clear();
             Messenger.Default.Send(new NotificationMessage("NodesCleared"), "DiscoveryVM");
-            ListCollectionView nodeView = CollectionViewSource.GetDefaultView(nodes) as ListCollectionView;
-            Nodes = nodeView;
+            Nodes = CollectionViewSource.GetDefaultView(nodes) as ListCollectionView;
             Application.Current.Dispatcher.BeginInvoke((Action)RefreshView, DispatcherPriority.Send);
             log.Debug("Nodes cleared in view model");
         }
@@ -637,8 +634,7 @@ namespace SolriRex.ViewModel
             if (!Nodes.Contains(discoveredNode.Node))
             {
                 nodes.Add(discoveredNode.Node);
-                ListCollectionView nodeView = CollectionViewSource.GetDefaultView(nodes) as ListCollectionView;
-                Nodes = nodeView;
+                Nodes = CollectionViewSource.GetDefaultView(nodes) as ListCollectionView;
                 Application.Current.Dispatcher.BeginInvoke((Action)RefreshView, System.Windows.Threading.DispatcherPriority.Send);
 
                 Messenger.Default.Send(new NotificationMessage<Node>(discoveredNode.Node, "NodeAdded"), "DiscoveryVM");

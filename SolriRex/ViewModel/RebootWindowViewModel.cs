@@ -117,7 +117,7 @@ namespace SolriRex.ViewModel
             {
                 this.IsEnabled = false;
                 // The cursor must be changed on the dispatcher thread, hence Invoke.
-                Application.Current.Dispatcher.Invoke((Action)(() => { Mouse.OverrideCursor = Cursors.Wait; }));
+                Application.Current.Dispatcher.Invoke(() => { Mouse.OverrideCursor = Cursors.Wait; });
 
                 // The reboot runs on a dedicated thread that Join waits on, so the cursor and
                 // IsEnabled are restored only once sending has finished.
@@ -125,7 +125,7 @@ namespace SolriRex.ViewModel
                 thread.Start();
                 thread.Join();
 
-                Application.Current.Dispatcher.Invoke((Action)(() => { Mouse.OverrideCursor = null; }));
+                Application.Current.Dispatcher.Invoke(() => { Mouse.OverrideCursor = null; });
                 this.IsEnabled = true;
 
                 // Closing from here also saves Tmin and Tmax when they are valid.
