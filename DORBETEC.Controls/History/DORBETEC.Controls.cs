@@ -612,10 +612,10 @@ namespace DORBETEC.Controls
         }
 
         /// <summary>
-        /// Attached to all four octet boxes. It fills a blank octet with "0" and rebuilds
-        /// IPAddress so it always has four parts.
+        /// Attached to all four octet boxes despite its name. It fills a blank octet with "0" and
+        /// rebuilds IPAddress so it always has four parts.
         /// </summary>
-        private void TextOctet_LostFocus(object sender, RoutedEventArgs e)
+        private void TextOctet1_LostFocus(object sender, RoutedEventArgs e)
         {
             TextBox tb = (TextBox)sender;
             if (tb != null)

@@ -157,7 +157,7 @@ namespace SolriRex.View {
         /// A box left empty is filled with "0" so the published address always has four numbers
         /// after focus leaves.
         /// </summary>
-        private void TextOctet_LostFocus(object sender, RoutedEventArgs e) {
+        private void TextOctet1_LostFocus(object sender, RoutedEventArgs e) {
             if (string.IsNullOrWhiteSpace(((TextBox)sender).Text)) {
                 ((TextBox)sender).Text = "0";
             }
