@@ -329,18 +329,11 @@ namespace SolriRex.View
 
 		private void SendRebootOnAllInterfaces()
 		{
-			var workingAdapters = NetworkManager.GetWorkingAdapters();
-			var broadcastAddresses = NetworkManager.GetAllBroadcastAddresses(workingAdapters);
-
 			// Reboot is broadcast on each working adapter, so devices on every attached subnet
 			// receive it.
-			foreach (var broadcastAddress in broadcastAddresses)
-			{
-				NodeManager.SendReboot(broadcastAddress,
-				                       Properties.Settings.Default.DefaultServerPort,
-				                       Properties.Settings.Default.RebootTmin,
-				                       Properties.Settings.Default.RebootTmax);
-			}
+			NodeManager.SendRebootOnAllInterfaces(Properties.Settings.Default.DefaultServerPort,
+			                                      Properties.Settings.Default.RebootTmin,
+			                                      Properties.Settings.Default.RebootTmax);
 		}
 
 		private void SizeChangedSave(object sender, SizeChangedEventArgs e)
