@@ -16,7 +16,7 @@ namespace SolriRex.Tests
             {
                 device.Bind(new IPEndPoint(IPAddress.Loopback, 0));
                 device.ReceiveTimeout = 5000;
-                var connection = new Connection("127.0.0.1", ((IPEndPoint)device.LocalEndPoint).Port);
+                using var connection = new Connection("127.0.0.1", ((IPEndPoint)device.LocalEndPoint).Port);
                 connection.Send(PacketManager.GetDiscoveryPacket());
                 EndPoint program = new IPEndPoint(IPAddress.Any, 0);
                 device.ReceiveFrom(new byte[10240], ref program);

@@ -756,8 +756,7 @@ namespace DORBETEC.Controls
             var valueSegments = value.Split(new char[] { '.' });
 
             // Each of the four pieces must be a plain number from 0 to 255.
-            byte segment;
-            if (valueSegments.Length == 4 && Array.TrueForAll(valueSegments, s => byte.TryParse(s, NumberStyles.None, CultureInfo.InvariantCulture, out segment)))
+            if (valueSegments.Length == 4 && Array.TrueForAll(valueSegments, s => byte.TryParse(s, NumberStyles.None, CultureInfo.InvariantCulture, out _)))
             {
                 d.SetValue(IsValidIpAddressProperty, true);
             }
